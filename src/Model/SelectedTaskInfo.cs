@@ -1,0 +1,7 @@
+namespace Alnonex.Plugins.MmTrade.Model
+{
+    public class SelectedTaskInfo
+    {
+        public int TaskId;
+    }
+}
