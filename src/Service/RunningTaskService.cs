@@ -14,7 +14,6 @@ using Alnonex.Framework.Models;
 using Alnonex.Framework.Models.Model;
 using Alnonex.Framework.SelfDevelopment.BaseFunction;
 
-using Alnonex.Plugins.MmTrade.Util;
 using Alnonex.Plugins.MmTrade.Model;
 using System.Reflection;
 using Alnonex.Plugins.MmTrade.Properties;
@@ -127,12 +126,13 @@ namespace Alnonex.Plugins.MmTrade.Service
                     strategy.Start();
                     taskModel.ExecState = '1';
                     string infoMsg = string.Format(Resources.StrategyRedayRun, task.TaskName);
+                    TaskLogger.Info(task.TaskId, infoMsg);
 
                     //发送启动任务消息
                     Messenger.Default.Send<TaskRunningMessage>(new TaskRunningMessage()
                     {
                         TaskId = task.TaskId,
-                        TaskState = RunningState.RUN
+                        TaskState = RunningState.Start
                     });
                     return true;
                 }
@@ -235,7 +235,7 @@ namespace Alnonex.Plugins.MmTrade.Service
                     Messenger.Default.Send<TaskRunningMessage>(new TaskRunningMessage()
                     {
                         TaskId = taskId,
-                        TaskState = RunningState.IDLE
+                        TaskState = RunningState.Stop
                     });
                 }
             }
