@@ -125,7 +125,7 @@ namespace Alnonex.Plugins.MmTrade.Service
 
         private bool IsOrderFinished(string entrustState)
         {
-            if (entrustState == "已报" ||
+            if (entrustState == "部撤" ||
                 entrustState == "全成" ||
                 entrustState == "已撤" ||
                 entrustState == "废单")

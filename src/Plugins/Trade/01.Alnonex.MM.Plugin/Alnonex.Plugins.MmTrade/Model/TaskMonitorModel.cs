@@ -224,7 +224,7 @@ namespace Alnonex.Plugins.MmTrade.Model
             bestOrderManager.OrderUpdates(entrust);
             TaskOrder bestBid = bestOrderManager.GetBestBidOrder();
             TaskOrder bestAsk = bestOrderManager.GetBestAskOrder();
-            if (entrust.EntrustDirection == "B")
+            if (entrust.EntrustDirection == "买")
             {
                 if (bestBid != null)
                 {
@@ -282,7 +282,7 @@ namespace Alnonex.Plugins.MmTrade.Model
             bestOrderManager.OrderFilled(deal);
             TaskOrder bestBid = null;
             TaskOrder bestAsk = null;
-            if (deal.EntrustDirection == "B")
+            if (deal.EntrustDirection == "买")
             {
                 bestBid = bestOrderManager.GetBestBidOrder();
                 if (bestBid == null || IsOrderFinished(bestBid.EntrustState))
