@@ -107,7 +107,7 @@ namespace Alnonex.Plugins.MmTrade.Model
         public string BidSize
         {
             get { return _bidVol; }
-            set { _bidVol = value; }
+            set { _bidVol = value; OnPropertyChanged("BidSize"); }
         }
 
         public string AskPrice
@@ -119,7 +119,7 @@ namespace Alnonex.Plugins.MmTrade.Model
         public string AskSize
         {
             get { return _askVol; }
-            set { _askVol = value; }
+            set { _askVol = value; OnPropertyChanged("AskSize"); }
         }
 
         public SolidColorBrush BidBackgroundColor
