@@ -68,6 +68,17 @@ namespace Alnonex.Plugins.MmTrade
 
             logView.InitLogView();
 
+            // 移动或重新停靠后再次加载：任务列表已在查询或已加载，只恢复卸载时停止的监控
+            if (vm != null)
+            {
+                monitorView.StartMonitor();
+                return;
+            }
+            if (this._backGroundWork.IsBusy)
+            {
+                return;
+            }
+
             this._backGroundWork.WorkerReportsProgress = true;
             this._backGroundWork.WorkerSupportsCancellation = false;
             this._backGroundWork.DoWork += this._backGroundWork_DoWork;
@@ -78,6 +89,12 @@ namespace Alnonex.Plugins.MmTrade
 
         private void _backGroundWork_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                TaskLogger.Fatal(0, String.Format("获取任务列表失败：{0}", e.Error.Message));
+                myTaskList = new List<TaskDataModel>();
+            }
+
             //加载界面信息
             this.Dispatcher.Invoke(DispatcherPriority.Background,
                     new Action(() =>

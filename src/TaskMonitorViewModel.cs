@@ -98,7 +98,7 @@ namespace Alnonex.Plugins.MmTrade.ViewModel
 
                 foreach (var inst in task.InstrumentList)
                 {
-                    if (TaskMonitorList.Where(taskMonitorModel => inst.StockCode == taskMonitorModel.InstrumentField.StockCode).ToList().Count == 0)
+                    if (TaskMonitorList.Where(taskMonitorModel => task.TaskId == taskMonitorModel.TaskId && inst.StockCode == taskMonitorModel.InstrumentField.StockCode).ToList().Count == 0)
                     {
                         AddMonitorModel(inst, task);
                     }

@@ -163,7 +163,7 @@ namespace Alnonex.Plugins.MmTrade.Service
             //  期权策略不初始化账户
             if (data.BusinClass == 'a')
             {
-                return null;
+                return accountDict;
             }
 
             //  多任查询账号获取                

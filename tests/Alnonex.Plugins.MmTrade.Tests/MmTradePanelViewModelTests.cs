@@ -26,7 +26,7 @@ namespace Alnonex.Plugins.MmTrade.Tests
         [Fact]
         public void ListsTheActiveTasksAsExecutable()
         {
-            Assert.Equal(new[] { 101, 102, 104, 105, 106, 107 }, vm.ActiveTaskList.Select(t => t.Task.TaskId));
+            Assert.Equal(new[] { 101, 102, 104, 105, 106, 107, 108 }, vm.ActiveTaskList.Select(t => t.Task.TaskId));
             Assert.All(vm.ActiveTaskList, t => Assert.True(t.TaskExecutable));
             Assert.Equal("159915,159919", vm.ActiveTaskList[1].MmInstrumentList);
         }
@@ -38,12 +38,12 @@ namespace Alnonex.Plugins.MmTrade.Tests
 
             vm.ActiveTaskList[0].IsSelected = true;
             vm.ReverseSelect();
-            Assert.Equal(new[] { 102, 104, 105, 106, 107 }, SelectedTaskIds());
+            Assert.Equal(new[] { 102, 104, 105, 106, 107, 108 }, SelectedTaskIds());
             Assert.False(vm.IsAllTaskSelected());
 
             vm.SelectAllClicked(true);
             Assert.True(vm.IsAllTaskSelected());
-            Assert.Equal(6, SelectedTaskIds().Length);
+            Assert.Equal(7, SelectedTaskIds().Length);
 
             vm.SelectAllClicked(false);
             Assert.Empty(SelectedTaskIds());

@@ -98,6 +98,16 @@ namespace Alnonex.Plugins.MmTrade.Tests
         }
 
         [Fact]
+        public void OptionTaskStartsWithoutAccounts()
+        {
+            TaskUIModel taskModel = PanelTask(108);
+
+            Assert.True(service.StartTask(taskModel));
+            Assert.Equal('1', taskModel.ExecState);
+            service.StopAllTasks();
+        }
+
+        [Fact]
         public void StartTaskRefusesWithItsMessage()
         {
             AssertRefused(new TaskUIModel { Task = PanelTask(101).Task }, Resources.StartError + "101,50ETF做市");

@@ -32,6 +32,11 @@ namespace Alnonex.Plugins.MmTrade.View
 
         public void StartMonitor()
         {
+            foreach (var item in _monitorVm.TaskMonitorList)
+            {
+                item.Subscribe();
+            }
+
             //向所有的组合的行情订阅进行托管
             foreach (MFundInfo fund in BaseInfo.QueryFundInfo())
             {
